@@ -1,0 +1,9 @@
+namespace Common.Tools
+{
+    internal enum AnalyticsEventType
+    {
+        ShowFakeInMainWindow,
+        ClickFakeInMainWindow,
+        CloseFakeInMainWindow
+    }
+}
