@@ -10,7 +10,7 @@ namespace ProductUpdater.Services
 
     public interface IUpdateDownloader
     {
-        void Download(Uri onlineInstallerUrl, string localName, string updateType);
+        void Download(Uri onlineInstallerUrl, string updateType, string localName);
     }
 
     public interface IOnlineInstallerUrlProvider

@@ -1,0 +1,11 @@
+using System;
+
+namespace ProductUpdater.Tools
+{
+    public class Lazy<T> : System.Lazy<T>
+    {
+        public Lazy(Func<T> valueFactory) : base(valueFactory)
+        {
+        }
+    }
+}
