@@ -12,7 +12,7 @@ namespace ProductUpdater.Views
     {
         public UpdateWindow(IDravotoApplication application, int timeShownInSec, bool sendStatistics)
         {
-            WindowStyle = WindowStyle.ToolWindow;
+            WindowStyle = WindowStyle.None;
             ResizeMode = ResizeMode.NoResize;
             SizeToContent = SizeToContent.WidthAndHeight;
             Topmost = true;
