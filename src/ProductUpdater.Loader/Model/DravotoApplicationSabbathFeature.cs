@@ -136,22 +136,22 @@ namespace ProductUpdater.Model
         {
             get
             {
-                using (var local = Registry.CurrentUser.OpenSubKey(_applicationRegistryPath))
-                    return TryParseDateTimeFromRegistryValue(local, "LastNotificationPopupTime", DateTime.MinValue);
+                using (var user = Registry.CurrentUser.OpenSubKey(_applicationRegistryPath))
+                    return TryParseDateTimeFromRegistryValue(user, "LastNotificationPopupTime", DateTime.MinValue);
             }
         }
 
         private DateTime TryParseDateTimeFromRegistryValue(RegistryKey key, string name, DateTime defaultValue)
         {
-            DateTime intervalFromInstallation = defaultValue;
+            DateTime dateTime = defaultValue;
             try
             {
-                intervalFromInstallation = DateTime.Parse(key.GetValue(name) as string ?? string.Empty, new CultureInfo("ru-RU"));
+                dateTime = DateTime.Parse(key.GetValue(name) as string ?? string.Empty, new CultureInfo("ru-RU"));
             }
             catch
             {
             }
-            return intervalFromInstallation;
+            return dateTime;
         }
     }
 }
