@@ -14,7 +14,7 @@ namespace ProductUpdater
         public static void Main()
         {
             var settings = new Settings(File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "settings.json")));
-            var notifiers = new InstalledApplicationProvider().InstalledApplicatons
+            var notifiers = new InstalledApplicationProvider().InstalledApplications
                 .Select(a => (INotifier)new Notifier(a, settings.FakeUpdateTray.FakeUpdateTrayTimeShownInSec)).ToArray();
             if (notifiers.Length == 0)
             {

@@ -37,7 +37,7 @@ namespace ProductUpdater.Model
                 () => new DravotoApplication(AppType.MusicBox, "Software\\Dravoto\\DravotoMusicBox\\SystemSettings",
                     new Uri("Resources/fmb_logo.png", UriKind.Relative)));
 
-        private static IEnumerable<DravotoApplication> _installedApplicatons;
+        private static IEnumerable<DravotoApplication> _installedApplications;
         private readonly string _applicationSettingsRegistryPath;
         private readonly IUpdateDownloader _updateDownloader;
         private readonly IUpdateChecker _updateChecker;
@@ -102,12 +102,12 @@ namespace ProductUpdater.Model
 
         public BitmapImage Icon { get; private set; }
 
-        public static IEnumerable<DravotoApplication> InstalledApplicatons
+        public static IEnumerable<DravotoApplication> InstalledApplications
         {
-            get { return AllApplicatons.Where(a => a.IsInstalled); }
+            get { return AllApplications.Where(a => a.IsInstalled); }
         }
 
-        public static IEnumerable<DravotoApplication> AllApplicatons
+        public static IEnumerable<DravotoApplication> AllApplications
         {
             get { return new[] { VideoConverter, VideoDownloader, AudioConverter, MusicBox }; }
         }

@@ -31,16 +31,16 @@ namespace ProductUpdater.Model
                 () => new DravotoApplicationSabbathFeature(AppType.MusicBox, "Software\\Dravoto\\DravotoMusicBox\\SystemSettings",
                     new Uri("Resources/fmb_logo.png", UriKind.Relative), new UrlOpener(new Uri(@"http://www.vendor.example/free_music_box/?from=tray_update"))));
 
-        private readonly IEnumerable<DravotoApplicationSabbathFeature> _allApplicatons;
+        private readonly IEnumerable<DravotoApplicationSabbathFeature> _allApplications;
 
         public InstalledApplicationProvider()
         {
-            _allApplicatons = new[] { _videoConverter.Value, _videoDownloader.Value, _audioConverter.Value, _musicBox.Value };
+            _allApplications = new[] { _videoConverter.Value, _videoDownloader.Value, _audioConverter.Value, _musicBox.Value };
         }
 
-        public IEnumerable<DravotoApplicationSabbathFeature> InstalledApplicatons
+        public IEnumerable<DravotoApplicationSabbathFeature> InstalledApplications
         {
-            get { return _allApplicatons.Where(a => a.IsInstalled); }
+            get { return _allApplications.Where(a => a.IsInstalled); }
         }
     }
 }
