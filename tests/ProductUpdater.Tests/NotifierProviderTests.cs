@@ -51,7 +51,7 @@ namespace ProductUpdater.Tests
             Assert.Null(Next(settings, Shown(6)));
             Assert.NotNull(Next(settings, Shown(8)));
 
-            settings.FakeUpdateTray.FakeUpdateFistShowInDays = 0;
+            settings.FakeUpdateTray.FakeUpdateFirstShowInDays = 0;
             Assert.Null(Next(settings, Shown(0.1, false)));
         }
 

@@ -14,6 +14,7 @@ namespace ProductUpdater.Tests
 
             Assert.Equal(24, settings.RealUpdateTray.CycleIntervalInHours);
             Assert.True(settings.RealUpdateTray.ShowRepeatedly);
+            Assert.Equal(3, settings.FakeUpdateTray.FakeUpdateFirstShowInDays);
             Assert.Equal(7, settings.FakeUpdateTray.CycleIntervalInDays);
             Assert.Equal(30, settings.FakeUpdateTray.FakeUpdateTrayTimeShownInSec);
             Assert.Equal(2, settings.FakeUpdateTray.UpdateDayOfWeek);

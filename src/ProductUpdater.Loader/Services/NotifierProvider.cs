@@ -57,7 +57,7 @@ namespace ProductUpdater.Services.NotificationDispatchers
                         return false;
                     _fakeNotificationDelay = TimeSpan.FromDays(n.NotificationShownNoAfterInstallation
                         ? _settings.FakeUpdateTray.CycleIntervalInDays
-                        : _settings.FakeUpdateTray.FakeUpdateFistShowInDays);
+                        : _settings.FakeUpdateTray.FakeUpdateFirstShowInDays);
                     return time - n.LastNotificationTime > _fakeNotificationDelay;
                 });
             }

@@ -90,7 +90,7 @@ namespace ProductUpdater.Services.NotificationDispatchers
                     return time - n.UpdaterNotificationTime > _fakeNotificationDelay;
                 }
 
-                _fakeNotificationDelay = TimeSpan.FromDays(_settings.FakeUpdateTray.FakeUpdateFistShowInDays);
+                _fakeNotificationDelay = TimeSpan.FromDays(_settings.FakeUpdateTray.FakeUpdateFirstShowInDays);
                 return time - n.LastNotificationTime > _fakeNotificationDelay;
             });
         }

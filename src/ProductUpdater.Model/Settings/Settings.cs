@@ -39,7 +39,7 @@ namespace ProductUpdater.Model
     public class FakeUpdateTray
     {
         [JsonProperty("FakeUpdateFistShowInDays")]
-        public double FakeUpdateFistShowInDays { get; set; }
+        public double FakeUpdateFirstShowInDays { get; set; }
 
         [JsonProperty("CycleIntervalInDays")]
         public double CycleIntervalInDays { get; set; }
