@@ -12,7 +12,7 @@ namespace ProductUpdater.Tests
         public DateTime LastNotificationTime { get; set; }
         public bool HasBeenDisplayed { get; set; }
         public DateTime UpdaterNotificationTime { get; set; }
-        public bool NotificationShownNoAfterInstallation { get; set; }
+        public bool NotificationShownAfterInstallation { get; set; }
         public bool ShouldSendStatistics { get; set; }
 
         public void Notify()

@@ -29,7 +29,7 @@ namespace ProductUpdater.Tests
             return new TestNotifier
             {
                 LastNotificationTime = _clock.Now.AddDays(-daysAgo),
-                NotificationShownNoAfterInstallation = byUpdater
+                NotificationShownAfterInstallation = byUpdater
             };
         }
 

@@ -25,7 +25,7 @@ namespace ProductUpdater.Services
         DateTime LastNotificationTime { get; }
         bool HasBeenDisplayed { get; }
         DateTime UpdaterNotificationTime { get; }
-        bool NotificationShownNoAfterInstallation { get; }
+        bool NotificationShownAfterInstallation { get; }
         bool ShouldSendStatistics { get; set; }
     }
 }

@@ -32,7 +32,7 @@ namespace ProductUpdater.Services
         }
 
         // This updater has shown the product's pop-up before, not only the installer has left its time
-        public bool NotificationShownNoAfterInstallation
+        public bool NotificationShownAfterInstallation
         {
             get { return UpdaterNotificationTime != DateTime.MinValue; }
         }

@@ -55,7 +55,7 @@ namespace ProductUpdater.Services.NotificationDispatchers
                 {
                     if (n.LastNotificationTime.Date == time.Date)
                         return false;
-                    _fakeNotificationDelay = TimeSpan.FromDays(n.NotificationShownNoAfterInstallation
+                    _fakeNotificationDelay = TimeSpan.FromDays(n.NotificationShownAfterInstallation
                         ? _settings.FakeUpdateTray.CycleIntervalInDays
                         : _settings.FakeUpdateTray.FakeUpdateFirstShowInDays);
                     return time - n.LastNotificationTime > _fakeNotificationDelay;

@@ -84,7 +84,7 @@ namespace ProductUpdater.Services.NotificationDispatchers
 
             return _notifiersQueue.GetNextNotifier(n =>
             {
-                if (n.NotificationShownNoAfterInstallation)
+                if (n.NotificationShownAfterInstallation)
                 {
                     _fakeNotificationDelay = TimeSpan.FromDays(_settings.FakeUpdateTray.CycleIntervalInDays);
                     return time - n.UpdaterNotificationTime > _fakeNotificationDelay;
