@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using System.Windows.Threading;
@@ -18,7 +19,7 @@ namespace ProductUpdater.Services.NotificationDispatchers
         private DateTime _lastNotification;
         private readonly NotifierCircularQueue _notifiersQueue;
 
-        public OldNotificationDispatcher(Dispatcher notificationThreadDispatcher, System.Collections.Generic.IEnumerable<INotifier> notifiers, TimeSpan firstNotificationDelay, Settings settings,
+        public OldNotificationDispatcher(Dispatcher notificationThreadDispatcher, IEnumerable<INotifier> notifiers, TimeSpan firstNotificationDelay, Settings settings,
             TimeSpan checkInterval)
         {
             var fullDelay = TimeSpan.FromHours(settings.RealUpdateTray.CycleIntervalInHours).Add(TimeSpan.FromTicks(1)); // compensation of the avoiding of zero value
