@@ -15,7 +15,7 @@ namespace ProductUpdater
         {
             var settings = new Settings(File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "settings.json")));
             var notifiers = new InstalledApplicationProvider().InstalledApplications
-                .Select(a => (INotifier)new Notifier(a, settings.FakeUpdateTray.FakeUpdateTrayTimeShownInSec)).ToArray();
+                .Select(a => new Notifier(a, settings.FakeUpdateTray.FakeUpdateTrayTimeShownInSec)).ToArray();
             if (notifiers.Length == 0)
             {
                 return;
